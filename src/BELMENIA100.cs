@@ -53,6 +53,11 @@ namespace FirmwareUpdateBELMENIA100
         /// <param name="Handshake">Handshake</param>
         public void ConfigPortSerial(string BaudRate, string DataBits, string Parity, string StopBits, string Handshake)
         {
+            BaudRateSerial = BaudRate;
+            DataBitsSerial = DataBits;
+            ParitySerial = Parity;
+            StopBitsSerial = StopBits;
+            HandshakeSerial = Handshake;
         }
 
         /// <summary>
