@@ -13,7 +13,7 @@ namespace FirmwareUpdateBELMENIA100.Tests
         /// Pasta vazia em Path.GetTempPath(). No Linux o path todo é lido pelo ArquivoBIN, então o
         /// nome não tem quatro dígitos hex seguidos, dígito-ponto-dígito nem nome de modelo.
         /// </summary>
-        static string PastaDeTeste(string Nome)
+        internal static string PastaDeTeste(string Nome)
         {
             string Pasta = Path.Combine(Path.GetTempPath(), Nome);
             if (Directory.Exists(Pasta))

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using Microsoft.Win32;
 using Xunit;
 
@@ -30,11 +29,8 @@ namespace FirmwareUpdateBELMENIA100.Tests
         [Fact]
         public void GetBluetoothDevices_LeOsServicosLocaisDoRegistro()
         {
-            string Registro = Path.Combine(Path.GetTempPath(), "firmwareregistro");
-            if (Directory.Exists(Registro))
-                Directory.Delete(Registro, true);
             // O Mono lê MONO_REGISTRY_PATH no primeiro uso do registro no processo.
-            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Registro);
+            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", ArquivoTests.PastaDeTeste("firmwareregistro"));
             using (RegistryKey Chave = Registry.LocalMachine.CreateSubKey(@"SYSTEM\CurrentControlSet\services\BTHPORT\Parameters\LocalServices\{00001101-0000-1000-8000-00805F9B34FB}\0"))
             {
                 Chave.SetValue("ServiceName", "Sensor");
