@@ -90,7 +90,7 @@ namespace FirmwareUpdateBELMENIA100
             byte[] DadosFile;
 
             //Busca o Lugar e o Arquivo .bin
-            using (FileStream TStream = new FileStream(FullNomeArquivo, FileMode.Open))
+            using (FileStream TStream = new FileStream(FullNomeArquivo, FileMode.Open, FileAccess.Read))
             {
                 BinaryReader Binary = new BinaryReader(TStream);
 
@@ -136,20 +136,20 @@ namespace FirmwareUpdateBELMENIA100
         }
 
         /// <summary>
-        /// Same padding as BELMENIA100.getVersaoFW. For example, "4.1" becomes "04.01" and "P4.1"
-        /// becomes "P4.01".
+        /// Same padding as BELMENIA100.getVersaoFW. For example, "4.1" becomes "04.01", "10.1"
+        /// becomes "10.01" and "P4.1" becomes "P4.01".
         /// </summary>
         private string getVersaoBin(string Value)
         {
-            if (Value.Contains("P") && Value.Length == 4)
-                Value = Value.Insert(3, "0");
+            if (Value.Contains("P") && Value[Value.Length - 2] == '.')
+                Value = Value.Insert(Value.Length - 1, "0");
             else if (Value.Length == 3)
             {
                 Value = Value.Insert(0, "0");
                 Value = Value.Insert(3, "0");
             }
             else if (Value.Length == 4)
-                Value = Value.Insert(0, "0");
+                Value = Value.Insert(Value.IndexOf('.') == 1 ? 0 : 3, "0");
 
 
             return Value;

@@ -99,7 +99,7 @@ namespace FirmwareUpdateBELMENIA100
         public string AtualizaFWINI(string PathFileINI)
         {
             // Returns "0" when no line matches. Only the single character after "AtualizaFW=" is
-            // read, so a line exactly 10 characters long makes Substring(11, 1) throw.
+            // read, so a line with no such character is skipped.
             string retornoAtualiza = "0";
 
             try
@@ -109,7 +109,7 @@ namespace FirmwareUpdateBELMENIA100
 
                 foreach (string line in varFile)
                 {
-                    if (line.Length >= 10)
+                    if (line.Length >= 12)
                     {
                         if (line.Substring(0, 10) == "AtualizaFW")
                             retornoAtualiza = line.Substring(11, 1); // Variável de atualização de Firmware

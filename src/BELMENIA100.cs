@@ -80,8 +80,8 @@ namespace FirmwareUpdateBELMENIA100
                 TSerialPort.StopBits = (StopBits)Enum.Parse(typeof(StopBits), StopBitsSerial, true);
                 TSerialPort.Handshake = (Handshake)Enum.Parse(typeof(Handshake), HandshakeSerial, true);
 
-                // The handler is attached on every call, so opening the port again attaches it
-                // again.
+                // Detached first, so opening the port again leaves a single handler.
+                TSerialPort.DataReceived -= new SerialDataReceivedEventHandler(TSerialPort_DataReceived);
                 TSerialPort.DataReceived += new SerialDataReceivedEventHandler(TSerialPort_DataReceived);
                 TSerialPort.WriteTimeout = 200;
                 TSerialPort.Open();
@@ -89,8 +89,8 @@ namespace FirmwareUpdateBELMENIA100
             catch (Exception ex)
             {
                 // Every failure, including an access-denied error, is rethrown with the original
-                // exception text. IniciaComunicacaoBELMENIA100 matches on that text.
-                throw new InvalidOperationException("Erro Serial: " + ex);
+                // exception as InnerException. IniciaComunicacaoBELMENIA100 checks its type.
+                throw new InvalidOperationException("Erro Serial: " + ex, ex);
             }
         }
 
@@ -118,13 +118,15 @@ namespace FirmwareUpdateBELMENIA100
         }
 
         /// <summary>
-        /// SerialPort raises this event on its own thread, not the UI thread.
+        /// SerialPort raises this event on its own thread, not the UI thread, so Buffer is only
+        /// changed under lock.
         /// </summary>
         private void TSerialPort_DataReceived(object sender, SerialDataReceivedEventArgs e)
         {
             string indata = ((SerialPort)sender).ReadExisting();
 
-            Buffer.Enqueue(indata);
+            lock (Buffer)
+                Buffer.Enqueue(indata);
         }
         #endregion
 
@@ -146,7 +148,8 @@ namespace FirmwareUpdateBELMENIA100
         /// </summary>
         public void ClearBuffer()
         {
-            Buffer.Clear();
+            lock (Buffer)
+                Buffer.Clear();
         }
 
         /// <summary>
@@ -347,7 +350,8 @@ namespace FirmwareUpdateBELMENIA100
                     {
                         if (ExisteDadosBuffer())
                         {
-                            retorno = LerDadosSerial().Dequeue();
+                            lock (Buffer)
+                                retorno = LerDadosSerial().Dequeue();
 
                             if (retorno.Contains("i") || retorno.Contains("n"))
                             {                              
@@ -436,7 +440,8 @@ namespace FirmwareUpdateBELMENIA100
                     {
                         if (ExisteDadosBuffer())
                         {
-                            retorno = LerDadosSerial().Dequeue();
+                            lock (Buffer)
+                                retorno = LerDadosSerial().Dequeue();
 
                             if (retorno.Contains("X"))
                             {
@@ -510,7 +515,8 @@ namespace FirmwareUpdateBELMENIA100
                 {
                     if (ExisteDadosBuffer())
                     {
-                        retorno += LerDadosSerial().Dequeue();
+                        lock (Buffer)
+                            retorno += LerDadosSerial().Dequeue();
                         tStartMs = GetCurrentMilli();
                     }
                     else
@@ -583,7 +589,8 @@ namespace FirmwareUpdateBELMENIA100
                 {
                     if (ExisteDadosBuffer())
                     {
-                        retorno += LerDadosSerial().Dequeue();
+                        lock (Buffer)
+                            retorno += LerDadosSerial().Dequeue();
                         tStartMs = GetCurrentMilli();
                     }
                     else
@@ -623,15 +630,15 @@ namespace FirmwareUpdateBELMENIA100
         {
             string ver = VersaoFWMEBT100;
 
-            if (ver.Contains("P") && ver.Length == 4)
-                ver = ver.Insert(3, "0");
+            if (ver.Contains("P") && ver[ver.Length - 2] == '.')
+                ver = ver.Insert(ver.Length - 1, "0");
             else if (ver.Length == 3)
             {
                 ver = ver.Insert(0, "0");
                 ver = ver.Insert(3, "0");
             }
             else if (ver.Length == 4)
-                ver = ver.Insert(0, "0");
+                ver = ver.Insert(ver.IndexOf('.') == 1 ? 0 : 3, "0");
 
             return ver;
         }
@@ -674,7 +681,8 @@ namespace FirmwareUpdateBELMENIA100
                 {
                     if (ExisteDadosBuffer())
                     {
-                        retorno += LerDadosSerial().Dequeue();
+                        lock (Buffer)
+                            retorno += LerDadosSerial().Dequeue();
                         tStartMs = GetCurrentMilli();
                     }
                     else
@@ -729,7 +737,8 @@ namespace FirmwareUpdateBELMENIA100
                 {
                     if (ExisteDadosBuffer())
                     {
-                        retorno += LerDadosSerial().Dequeue();
+                        lock (Buffer)
+                            retorno += LerDadosSerial().Dequeue();
                         tStartMs = GetCurrentMilli();
                     }
                     else
@@ -879,9 +888,9 @@ namespace FirmwareUpdateBELMENIA100
             }
             catch (Exception ex)
             {
-                // Access denied is detected by the Portuguese message text, so it only works when
-                // the system messages are in that language.
-                if (ex.Message.Contains("O acesso à porta") && ex.Message.Contains("foi negado."))
+                // SerialPort.Open reports access denied as UnauthorizedAccessException, whatever
+                // the language of the system messages.
+                if (ex.InnerException is UnauthorizedAccessException)
                 {
                     retorno = 'n';
                     Log.Error("O acesso à porta " + PortaSerialEletro + "' foi negado.");
@@ -934,14 +943,15 @@ namespace FirmwareUpdateBELMENIA100
         /// <summary>
         /// Metodo que inicializa o comando Bootloader do Eletro
         /// </summary>
-        /// <returns>Retorno do Eletro</returns>
+        /// <returns>Retorno do Eletro, ou null se o eletro não respondeu ou não ficou pronto</returns>
         public string IniciaBootloader()
         {
 
             // 'b' expects a 44-character reply, and 'u' must then get "uReadyC" before packets are
-            // sent. The result of Send_u is not returned here.
+            // sent.
             string Comando = EnviaERecebe('b', 44);
-            Send_u();
+            if (Comando == null || !Send_u())
+                return null;
             return TrataString(Comando); ;
 
         }

@@ -96,7 +96,8 @@ namespace FirmwareUpdateBELMENIA100
                     return;
                 }
 
-                Eletro.IniciaBootloader();
+                if (Eletro.IniciaBootloader() == null)
+                    throw new InvalidOperationException("O eletro não entrou em modo de bootloader.");
                 Eletro.setMontaPacotes(ConteudoBin);
                 pbPacotes.Maximum = Eletro.getQtdPacotes();
                 pbPacotes.Value = 0;

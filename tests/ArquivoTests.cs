@@ -36,7 +36,9 @@ namespace FirmwareUpdateBELMENIA100.Tests
             string Encontrado = Arquivo.BuscaArquivoBin(Pasta, "Wincardio");
 
             Assert.Equal(Esperado, Encontrado);
-            Assert.Equal(Conteudo, Arquivo.ConteudoBinBytes(Encontrado));
+            // Aberto por outro leitor, o arquivo não aceita escrita, como um arquivo somente leitura.
+            using (File.OpenRead(Encontrado))
+                Assert.Equal(Conteudo, Arquivo.ConteudoBinBytes(Encontrado));
             Assert.Equal(9, Arquivo.getSizeConteudoBin());
             Assert.Equal("04.10", Arquivo.getVersaoArquivoBin());
             Assert.Equal("68BA", Arquivo.getCRCArqivoBin());
@@ -54,6 +56,8 @@ namespace FirmwareUpdateBELMENIA100.Tests
         [Theory]
         [InlineData("Elite_4.1_0000.Bin", "04.01")]
         [InlineData("Elite_P4.1_0000.Bin", "P4.01")]
+        [InlineData("Elite_10.1_0000.Bin", "10.01")]
+        [InlineData("Elite_P10.1_0000.Bin", "P10.01")]
         public void getVersaoArquivoBin_CompletaAVersaoComZeros(string Nome, string Versao)
         {
             string Arquivo = Path.Combine(PastaDeTeste("firmwareversao"), Nome);
